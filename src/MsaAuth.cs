@@ -390,7 +390,7 @@ namespace CaldeVan
         // 单次带签名的 Xbox POST。
         static async Task<Resp> XblPost(string url, XblProver prover, string body)
         {
-            using (var req = new HttpRequestMessage(HttpMethod.Post, url))
+            using (var req = new HttpRequestMessage(HttpMethod.Post, Http.Map(url)))
             {
                 req.Content = new StringContent(body, Encoding.UTF8, "application/json");
                 req.Headers.TryAddWithoutValidation("x-xbl-contract-version", "2");
