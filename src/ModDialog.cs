@@ -60,7 +60,8 @@ namespace CaldeVan
             _qBox = new TextBox { Width = 180, BorderStyle = BorderStyle.FixedSingle,
                                   BackColor = Color.FromArgb(18, 18, 22), ForeColor = ColText };
             // 占位提示（EM_SETCUEBANNER），失焦也可见（灰色）
-            SendMessage(_qBox.Handle, 0x1501, (IntPtr)1, Strings.Get("ModQHint"));
+            // Where user32.dll or its SendMessage is missing (Mono), the box just has no hint.
+            try { SendMessage(_qBox.Handle, 0x1501, (IntPtr)1, Strings.Get("ModQHint")); } catch (TypeLoadException) { }
             // SuppressKeyPress stops the Enter key from beeping in the single-line box.
             _qBox.KeyDown += (s, e) => { if (e.KeyCode == Keys.Return) { e.SuppressKeyPress = true; DoSearch(); } };
 
