@@ -449,7 +449,7 @@ namespace CaldeVan
             string url = _activeSkinUrl;
             // Save downloads from the active skin URL of the last load, not from the image shown
             // in the viewer.
-            if (string.IsNullOrEmpty(url)) { Warn(Strings.Get("SkinNoSkin")); return; }
+            if (string.IsNullOrEmpty(url)) { Warn(Strings.Get("SkinNone")); return; }
             using (SaveFileDialog dlg = new SaveFileDialog { Title = Strings.Get("SkinSave"), FileName = _acc.Name + "_skin.png", Filter = "PNG|*.png" })
             {
                 if (dlg.ShowDialog(this) != DialogResult.OK) return;
