@@ -47,13 +47,13 @@ namespace CaldeVan
         }
 
         /// <summary>
-        /// Maps dialog type keys to Modrinth project_type values; only "resourcepack" differs
-        /// ("resource_pack"). An unknown type falls back to "mod" in SearchM.
+        /// Maps dialog type keys to Modrinth project_type values. An unknown type falls back to
+        /// "mod" in SearchM.
         /// </summary>
         private static readonly System.Collections.Generic.Dictionary<string, string> MType =
             new System.Collections.Generic.Dictionary<string, string>
             {
-                { "mod", "mod" }, { "modpack", "modpack" }, { "resourcepack", "resource_pack" }, { "shader", "shader" }
+                { "mod", "mod" }, { "modpack", "modpack" }, { "resourcepack", "resourcepack" }, { "shader", "shader" }
             };
         /// <summary>
         /// CurseForge classId per dialog type. A type missing here leaves classId at 0 in SearchCf.
