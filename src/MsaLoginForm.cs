@@ -119,8 +119,9 @@ namespace CaldeVan
             // Closing the dialog only raises the flag. The poll loop notices it on its next check,
             // so at most one pending request still finishes.
             FormClosed += delegate { _cancel = true; };
-            // The flow starts on a pool thread from the constructor, so status updates can arrive
-            // before the handle exists. SafeInvoke absorbs those.
+            // The flow starts on a pool thread from the constructor. The handle is made first, so
+            // an update that arrives before the dialog is shown (the device code) is not dropped.
+            CreateHandle();
             System.Threading.Tasks.Task.Run(new Action(RunFlow));
         }
 
