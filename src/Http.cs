@@ -15,7 +15,7 @@ namespace CaldeVan
     /// </summary>
     internal static class Http
     {
-        static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(100) };
+        static readonly HttpClient Client = new HttpClient();
 
         /// <summary>
         /// With LAUNCHER_API set to a base such as http://127.0.0.1:8765, scheme://HOST/REST goes to

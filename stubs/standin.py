@@ -125,7 +125,7 @@ def matches(p, query):
     return 2 if q in p['title'].lower() else 1 if q in p['summary'].lower() else 0
 
 
-def cf_url(p, f):
+def cf_url(f):
     if f.get('no_cf_url'):
         return None
     return 'https://edge.forgecdn.net/files/%d/%d/%s' % (f['id'] // 1000, f['id'] % 1000, f['name'])
@@ -232,6 +232,7 @@ class Handler(BaseHTTPRequestHandler):
     def xbl(self, step):
         props = self.json().get('Properties', {})
         try:
+            # The user step carries no ProofKey, so its signature can't be checked.
             if step != 'user' and not signed(self.headers, '/' + step + ('/authorize' if step == 'xsts' else '/authenticate'),
                                              self.body, props.get('ProofKey', {})):
                 raise KeyError('signature')
@@ -323,12 +324,16 @@ class Handler(BaseHTTPRequestHandler):
             c['state'] = 'ACTIVE' if c['id'] == want else 'INACTIVE'
         self.profile_of(p)
 
-    def texture(self, key):
-        self.send(200, textures[key], 'image/png') if key in textures else self.send(404, {'error': 'NOT_FOUND'})
+    def serve_texture(self, key):
+        if key not in textures:
+            return self.send(404, {'error': 'NOT_FOUND'})
+        self.send(200, textures[key], 'image/png')
 
     def optifine(self, name):
         has = any(p['optifine'] and (p['name'] or '').lower() == name.lower() for p in players.values())
-        self.send(200, OPTIFINE_CAPE, 'image/png') if has else self.send(404, b'Not found', 'text/plain')
+        if not has:
+            return self.send(404, b'Not found', 'text/plain')
+        self.send(200, OPTIFINE_CAPE, 'image/png')
 
     # ---- Modrinth ----
     def modrinth_search(self):
@@ -393,7 +398,7 @@ class Handler(BaseHTTPRequestHandler):
         mc = self.args.get('gameVersion')
         files = [f for f in p['files'] if not mc or mc in f['mc']][:int(self.args.get('pageSize', 50))]
         self.send(200, {'data': [{'id': f['id'], 'modId': p['cf'], 'displayName': p['title'] + ' ' + f['version'], 'fileName': f['name'],
-                                  'downloadUrl': cf_url(p, f), 'gameVersions': f['mc'] + [l.capitalize() for l in f['loaders']]}
+                                  'downloadUrl': cf_url(f), 'gameVersions': f['mc'] + [l.capitalize() for l in f['loaders']]}
                                  for f in files],
                         'pagination': {'index': 0, 'pageSize': len(files), 'resultCount': len(files), 'totalCount': len(files)}})
 
@@ -419,7 +424,7 @@ ROUTES = [
     (r'api\.minecraftservices\.com/minecraft/profile/skins', 'POST', Handler.upload_skin),
     (r'api\.minecraftservices\.com/minecraft/profile/skins/active', 'DELETE', Handler.reset_skin),
     (r'api\.minecraftservices\.com/minecraft/profile/capes/active', 'PUT', Handler.active_cape),
-    (r'textures\.minecraft\.net/texture/(\w+)', 'GET', Handler.texture),
+    (r'textures\.minecraft\.net/texture/(\w+)', 'GET', Handler.serve_texture),
     (r's\.optifine\.net/capes/(.+)\.png', 'GET', Handler.optifine),
     (r'api\.modrinth\.com/v2/search', 'GET', Handler.modrinth_search),
     (r'api\.modrinth\.com/v2/project/(\w+)/version', 'GET', Handler.modrinth_versions),
