@@ -199,7 +199,7 @@ namespace CaldeVan
             // changes which files are listed.
             string src = SelSrc(), mc = SelMc(), ld = SelLoader();
             List<ModSource.ModFile> files = null; string err = null;
-            try { files = await Task.Run(() => ModSource.Files(src, sel.Id, mc, ld)); } catch (Exception ex) { err = ex.Message; }
+            try { files = await Task.Run(() => ModSource.Files(_type, src, sel.Id, mc, ld)); } catch (Exception ex) { err = ex.Message; }
             if (IsDisposed) return;
             // A slower, older request finishing later can overwrite the files of a newer
             // selection.

@@ -39,11 +39,11 @@ namespace CaldeVan
         }
 
         /// <summary>
-        /// The CurseForge branch drops loader; only the Modrinth branch filters files by loader.
+        /// The CurseForge branch drops type and loader; only the Modrinth branch filters files by loader.
         /// </summary>
-        public static System.Collections.Generic.List<ModFile> Files(string src, string modId, string mc, string loader)
+        public static System.Collections.Generic.List<ModFile> Files(string type, string src, string modId, string mc, string loader)
         {
-            return src == "curseforge" ? FilesCf(modId, mc) : FilesM(modId, mc, loader);
+            return src == "curseforge" ? FilesCf(modId, mc) : FilesM(type, modId, mc, loader);
         }
 
         /// <summary>
@@ -121,12 +121,14 @@ namespace CaldeVan
             return result;
         }
 
-        private static System.Collections.Generic.List<ModFile> FilesM(string projectId, string mc, string loader)
+        private static System.Collections.Generic.List<ModFile> FilesM(string type, string projectId, string mc, string loader)
         {
-            // With no loader chosen, all four loaders are requested, so files for any of them are
-            // listed.
-            string ldrs = string.IsNullOrEmpty(loader) ? "[\"fabric\",\"forge\",\"quilt\",\"neoforge\"]" : "[\"" + loader + "\"]";
-            var qs = new System.Collections.Generic.List<string> { "loaders=" + Uri.EscapeDataString(ldrs) };
+            // With no loader chosen, a mod or modpack asks for all four loaders, so files for any
+            // of them are listed; other types send no loader, as their versions carry other ones.
+            string ldrs = !string.IsNullOrEmpty(loader) ? "[\"" + loader + "\"]"
+                : (type == "mod" || type == "modpack") ? "[\"fabric\",\"forge\",\"quilt\",\"neoforge\"]" : null;
+            var qs = new System.Collections.Generic.List<string>();
+            if (ldrs != null) qs.Add("loaders=" + Uri.EscapeDataString(ldrs));
             if (!string.IsNullOrEmpty(mc)) qs.Add("game_versions=" + Uri.EscapeDataString("[\"" + mc + "\"]"));
 
             // projectId goes into the path unescaped; it comes from a search hit's project_id.

@@ -75,7 +75,8 @@ namespace CaldeVan.Tests
             // Pocket Minimap has the word in its title, Ore Compass only in its summary, with more downloads.
             Assert.Equal(new[] { "Pocket Minimap", "Ore Compass" }, Names(ModSource.Search("mod", "modrinth", "minimap", null, null)));
             Assert.Equal(new[] { "Soft Tones" }, Names(ModSource.Search("resourcepack", "modrinth", "", null, null)));
-            Assert.Equal(new[] { "0.5.8" }, ModSource.Files("modrinth", "sWfT4rNd", "1.20.1", "fabric").Select(f => f.Name));
+            Assert.Equal(new[] { "0.5.8" }, ModSource.Files("mod", "modrinth", "sWfT4rNd", "1.20.1", "fabric").Select(f => f.Name));
+            Assert.Equal(new[] { "1.4" }, ModSource.Files("resourcepack", "modrinth", "sOfTt0nE", null, null).Select(f => f.Name));
         }
 
         [Fact]
@@ -84,7 +85,7 @@ namespace CaldeVan.Tests
             Assert.Equal(new[] { "Swift Render", "Ore Compass", "Pocket Minimap" }, Names(ModSource.Search("mod", "curseforge", "", null, null)));
             ModSource.ModHit hit = ModSource.Search("mod", "curseforge", "", "1.21.1", "neoforge").Single();
             Assert.Equal("410202", hit.Id);
-            Assert.Equal(new[] { "Ore Compass 2.3.0-neo" }, ModSource.Files("curseforge", hit.Id, "1.21.1", null).Select(f => f.Name));
+            Assert.Equal(new[] { "Ore Compass 2.3.0-neo" }, ModSource.Files("mod", "curseforge", hit.Id, "1.21.1", null).Select(f => f.Name));
         }
 
         [Fact]
