@@ -455,9 +455,9 @@ namespace CaldeVan
                 if (dlg.ShowDialog(this) != DialogResult.OK) return;
                 Busy(delegate { }, delegate
                 {
-                    // The download result is mapped to an empty string, and okMsg is null. So
-                    // nothing is logged on success, and only an exception produces a warning.
-                    return Http.DownloadFileAsync(url, dlg.FileName, null, null, null, null).ContinueWith(delegate(Task<bool> t) { return ""; });
+                    // A failed or false download is rethrown as an exception, so it produces a
+                    // warning. Success maps to an empty string, and okMsg is null, so nothing is logged.
+                    return Http.DownloadFileAsync(url, dlg.FileName, null, null, null, null).ContinueWith(delegate(Task<bool> t) { if (!t.GetAwaiter().GetResult()) throw new IOException(dlg.FileName); return ""; });
                 }, null);
             }
         }
