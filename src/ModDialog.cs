@@ -22,6 +22,7 @@ namespace CaldeVan
         private readonly Label _status;
         private List<ModSource.ModHit> _hits;
         private List<ModSource.ModFile> _files;
+        private int _fileReq;                   // raised by each file request and each search
         private string _modsDir;
         private readonly Label _pathLabel;
         private readonly string _type;          // mod / modpack / resourcepack / shader
@@ -63,7 +64,8 @@ namespace CaldeVan
             // Where user32.dll or its SendMessage is missing (Mono), the box just has no hint.
             try { SendMessage(_qBox.Handle, 0x1501, (IntPtr)1, Strings.Get("ModQHint")); } catch (TypeLoadException) { }
             // SuppressKeyPress stops the Enter key from beeping in the single-line box.
-            _qBox.KeyDown += (s, e) => { if (e.KeyCode == Keys.Return) { e.SuppressKeyPress = true; DoSearch(); } };
+            // While a search runs Search is disabled, and Enter starts none either.
+            _qBox.KeyDown += (s, e) => { if (e.KeyCode == Keys.Return) { e.SuppressKeyPress = true; if (_btnSearch.Enabled) DoSearch(); } };
 
             _mcCombo = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 96, FlatStyle = FlatStyle.Flat,
                                       BackColor = Color.FromArgb(18, 18, 22), ForeColor = ColText };
@@ -117,7 +119,7 @@ namespace CaldeVan
 
             _status = new Label { Text = "", ForeColor = ColText, AutoSize = false,
                                   Size = new Size(bottom.Width - _btnDl.Width - 24, 28), Location = new Point(8, 74),
-                                  Anchor = AnchorStyles.Top | AnchorStyles.Left };
+                                  Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right };
             _btnDl.Location = new Point(bottom.Width - _btnDl.Width - 8, 74);
             // Anchored to the bottom, unlike the status label next to it, which is anchored to the
             // top.
@@ -165,8 +167,9 @@ namespace CaldeVan
             // Disabling Search prevents overlapping searches; Download stays off until a result is
             // picked and its files load.
             _btnSearch.Enabled = false; _btnDl.Enabled = false;
-            // The file list is reset because it belonged to the previous result set.
-            _fileCombo.Items.Clear(); _fileCombo.Items.Add(Strings.Get("ModFilesPick")); _fileCombo.SelectedIndex = 0;
+            // The file list is reset because it belonged to the previous result set, and a file
+            // request still running is dropped.
+            _fileReq++; _fileCombo.Items.Clear(); _fileCombo.Items.Add(Strings.Get("ModFilesPick")); _fileCombo.SelectedIndex = 0;
             _list.Items.Clear(); _list.Items.Add(new ListViewItem(Strings.Get("ModSearching")) { ForeColor = ColMuted });
             string src = SelSrc(), q = _qBox.Text.Trim(), mc = SelMc(), ld = _useLoader ? SelLoader() : null;
             List<ModSource.ModHit> hits = null; string err = null;
@@ -188,7 +191,7 @@ namespace CaldeVan
 
         private async void LoadFiles()
         {
-            _btnDl.Enabled = false; _fileCombo.Items.Clear();
+            int req = ++_fileReq; _btnDl.Enabled = false; _fileCombo.Items.Clear();
             int idx = _list.SelectedItems.Count > 0 ? _list.SelectedItems[0].Index : -1;
             // The list row index doubles as the _hits index; this holds because rows are added in
             // _hits order.
@@ -200,9 +203,9 @@ namespace CaldeVan
             string src = SelSrc(), mc = SelMc(), ld = SelLoader();
             List<ModSource.ModFile> files = null; string err = null;
             try { files = await Task.Run(() => ModSource.Files(_type, src, sel.Id, mc, ld)); } catch (Exception ex) { err = ex.Message; }
-            if (IsDisposed) return;
-            // A slower, older request finishing later can overwrite the files of a newer
-            // selection.
+            // A reply to an older selection or search is dropped, so it cannot overwrite the
+            // files of a newer one.
+            if (IsDisposed || req != _fileReq) return;
             _files = files; _fileCombo.Items.Clear();
             if (err != null) { _fileCombo.Items.Add(Strings.F("ModFilesFail", err)); _fileCombo.SelectedIndex = 0; return; }
             if (files == null || files.Count == 0) { _fileCombo.Items.Add(Strings.Get("ModFilesEmpty")); _fileCombo.SelectedIndex = 0; return; }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -39,7 +40,9 @@ namespace CaldeVan.Tests
                 {
                     SearchAndDownload(d, 0, "compass");
                     Assert.Equal("Ore Compass", Ui.Field<ListView>(d, "_list").Items[0].Text);
-                    Ui.Until(() => Ui.Field<Label>(d, "_status").Text == Strings.F("ModDlOk", "ore-compass-2.3.0.jar"));
+                    Label status = Ui.Field<Label>(d, "_status");
+                    Ui.Until(() => status.Text == Strings.F("ModDlOk", "ore-compass-2.3.0.jar"));
+                    Assert.True(TextRenderer.MeasureText(status.Text, status.Font).Width <= status.Width, "status clipped at " + status.Width);
                 }
             });
             Assert.True(File.Exists(Path.Combine(dir, "ore-compass-2.3.0.jar")));
@@ -64,6 +67,29 @@ namespace CaldeVan.Tests
                 }
             });
             Assert.Equal(new[] { "download.jar" }, Directory.GetFiles(dir).Select(Path.GetFileName));
+        }
+
+        [Fact]
+        public void FilesThatArriveAfterTheirRowWasLeftAreDropped()
+        {
+            Ui.Run(() =>
+            {
+                using (var d = new ModDialog(new Config(), new List<string>(), "", NewDir(), "mod"))
+                {
+                    d.Show();
+                    Ui.Field<Button>(d, "_btnSearch").PerformClick();
+                    Ui.Until(() => Ui.Field<List<ModSource.ModHit>>(d, "_hits") != null);
+                    ListView list = Ui.Field<ListView>(d, "_list");
+                    list.Items[0].Selected = true;
+                    // The row's files arrive while the UI is busy, and the row is left before that
+                    // reply is handled.
+                    Thread.Sleep(1000);
+                    list.Items[0].Selected = false;
+                    for (int i = 0; i < 25; i++) { Application.DoEvents(); Thread.Sleep(20); }
+                    Assert.False(Ui.Field<Button>(d, "_btnDl").Enabled);
+                    Assert.Empty(Ui.Field<ComboBox>(d, "_fileCombo").Items);
+                }
+            });
         }
 
         static string[] Names(List<ModSource.ModHit> hits) { return hits.Select(h => h.Name).ToArray(); }
