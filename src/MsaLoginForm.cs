@@ -177,6 +177,7 @@ namespace CaldeVan
                 if (acc == null)
                 {
                     SetStatus(Strings.Get("MsaFail") + " (timeout)", ColErr);
+                    if (OnDone != null) OnDone(null, "timeout");
                     return;
                 }
                 SetStatus(Strings.Get("MsaDone") + ": " + acc.Name, ColOk);

@@ -258,18 +258,19 @@ namespace CaldeVan
                 for (int k = 0; k < 3; k++)
                 {
                     var v = mesh[f * 3 + k];
-                    // Yaw turns the model about the Y axis, then pitch turns it about X. The
-                    // projection is orthographic: depth only feeds the z-buffer and never scales x
-                    // or y.
+                    // Yaw turns the model about the Y axis, then pitch turns it about the X axis
+                    // through its middle (y = cy0). The projection is orthographic: depth only
+                    // feeds the z-buffer and never scales x or y.
                     float x1 = v.X * cyy + v.Z * sy;
                     float z1 = -v.X * sy + v.Z * cyy;
-                    float y1 = v.Y * cp - z1 * sp;
-                    float z2 = v.Y * sp + z1 * cp;
+                    float y1 = (v.Y - cy0) * cp - z1 * sp;
+                    float z2 = (v.Y - cy0) * sp + z1 * cp;
                     int o = (f * 3 + k) * 6;
                     tris[o] = cx + x1 * scale;
                     // Screen Y points down, like model Y, so the head at y = -8 ends up above the
-                    // legs. Subtracting cy0 puts the model's middle at the window centre.
-                    tris[o + 1] = cy + (y1 - cy0) * scale;
+                    // legs. With cy0 subtracted before pitch, the model's middle stays at the
+                    // window centre.
+                    tris[o + 1] = cy + y1 * scale;
                     tris[o + 2] = z2;
                     tris[o + 3] = v.U; tris[o + 4] = v.V; tris[o + 5] = v.S;
                 }
