@@ -33,41 +33,41 @@ namespace CaldeVan
         /// Any src other than "curseforge" goes to Modrinth, so an unknown or null source never
         /// throws here but searches Modrinth.
         /// </summary>
-        public static System.Collections.Generic.List<ModHit> Search(string type, string src, string q, string mc, string loader)
+        public static List<ModHit> Search(string type, string src, string q, string mc, string loader)
         {
-            return src == "curseforge" ? SearchCf(type, q, mc, loader) : SearchM(type, q, mc, loader);
+            return src == "curseforge" ? SearchCf(type, q, mc, loader) : SearchModrinth(type, q, mc, loader);
         }
 
         /// <summary>
         /// The CurseForge branch drops type and loader; only the Modrinth branch filters files by loader.
         /// </summary>
-        public static System.Collections.Generic.List<ModFile> Files(string type, string src, string modId, string mc, string loader)
+        public static List<ModFile> Files(string type, string src, string modId, string mc, string loader)
         {
-            return src == "curseforge" ? FilesCf(modId, mc) : FilesM(type, modId, mc, loader);
+            return src == "curseforge" ? FilesCf(modId, mc) : FilesModrinth(type, modId, mc, loader);
         }
 
         /// <summary>
         /// Maps dialog type keys to Modrinth project_type values. An unknown type falls back to
-        /// "mod" in SearchM.
+        /// "mod" in SearchModrinth.
         /// </summary>
-        private static readonly System.Collections.Generic.Dictionary<string, string> MType =
-            new System.Collections.Generic.Dictionary<string, string>
+        private static readonly Dictionary<string, string> ModrinthTypes =
+            new Dictionary<string, string>
             {
                 { "mod", "mod" }, { "modpack", "modpack" }, { "resourcepack", "resourcepack" }, { "shader", "shader" }
             };
         /// <summary>
         /// CurseForge classId per dialog type. A type missing here leaves classId at 0 in SearchCf.
         /// </summary>
-        private static readonly System.Collections.Generic.Dictionary<string, int> CfClass =
-            new System.Collections.Generic.Dictionary<string, int>
+        private static readonly Dictionary<string, int> CfClass =
+            new Dictionary<string, int>
             {
                 { "mod", 6 }, { "modpack", 4471 }, { "resourcepack", 12 }, { "shader", 6552 }
             };
         /// <summary>
         /// CurseForge modLoaderFilter ids; a loader not in this map is simply not sent as a filter.
         /// </summary>
-        private static readonly System.Collections.Generic.Dictionary<string, int> CfLoaderIds =
-            new System.Collections.Generic.Dictionary<string, int>
+        private static readonly Dictionary<string, int> CfLoaderIds =
+            new Dictionary<string, int>
             {
                 { "forge", 1 }, { "quilt", 4 }, { "fabric", 5 }, { "neoforge", 6 }
             };
@@ -89,13 +89,13 @@ namespace CaldeVan
 
         // ---------- Modrinth ----------
 
-        private static System.Collections.Generic.List<ModHit> SearchM(string type, string q, string mc, string loader)
+        private static List<ModHit> SearchModrinth(string type, string q, string mc, string loader)
         {
             string projType;
-            MType.TryGetValue(type, out projType);
+            ModrinthTypes.TryGetValue(type, out projType);
             // Each facet is its own inner array, so Modrinth ANDs them: type and version and
             // loader must all match.
-            var facets = new System.Collections.Generic.List<string> { "[\"project_type:" + (projType ?? "mod") + "\"]" };
+            var facets = new List<string> { "[\"project_type:" + (projType ?? "mod") + "\"]" };
             if (!string.IsNullOrEmpty(mc)) facets.Add("[\"versions:" + mc + "\"]");
             if (!string.IsNullOrEmpty(loader)) facets.Add("[\"categories:" + loader + "\"]");
 
@@ -107,7 +107,7 @@ namespace CaldeVan
             var root = Json.D(Json.Parse(Http.GetStringAsync(url).GetAwaiter().GetResult()));
             var hitsArr = Json.A(root["hits"]) ?? new object[0];
 
-            var result = new System.Collections.Generic.List<ModHit>();
+            var result = new List<ModHit>();
             foreach (var h in hitsArr)
             {
                 var d = Json.D(h);
@@ -121,13 +121,13 @@ namespace CaldeVan
             return result;
         }
 
-        private static System.Collections.Generic.List<ModFile> FilesM(string type, string projectId, string mc, string loader)
+        private static List<ModFile> FilesModrinth(string type, string projectId, string mc, string loader)
         {
             // With no loader chosen, a mod or modpack asks for all four loaders, so files for any
             // of them are listed; other types send no loader, as their versions carry other ones.
             string ldrs = !string.IsNullOrEmpty(loader) ? "[\"" + loader + "\"]"
                 : (type == "mod" || type == "modpack") ? "[\"fabric\",\"forge\",\"quilt\",\"neoforge\"]" : null;
-            var qs = new System.Collections.Generic.List<string>();
+            var qs = new List<string>();
             if (ldrs != null) qs.Add("loaders=" + Uri.EscapeDataString(ldrs));
             if (!string.IsNullOrEmpty(mc)) qs.Add("game_versions=" + Uri.EscapeDataString("[\"" + mc + "\"]"));
 
@@ -135,7 +135,7 @@ namespace CaldeVan
             string url = "https://api.modrinth.com/v2/project/" + projectId + "/version?" + string.Join("&", qs);
             var arr = Json.A(Json.Parse(Http.GetStringAsync(url).GetAwaiter().GetResult())) ?? new object[0];
 
-            var result = new System.Collections.Generic.List<ModFile>();
+            var result = new List<ModFile>();
             foreach (var v in arr)
             {
                 var d = Json.D(v);
@@ -168,7 +168,7 @@ namespace CaldeVan
         }
 
         // ---------- CurseForge ----------
-        private static System.Collections.Generic.List<ModHit> SearchCf(string type, string q, string mc, string loader)
+        private static List<ModHit> SearchCf(string type, string q, string mc, string loader)
         {
             int classId;
             // A null type is looked up as "mod" (classId 6).
@@ -186,7 +186,7 @@ namespace CaldeVan
             var root = Json.D(Json.Parse(CfGet(path)));
             var data = Json.A(root["data"]) ?? new object[0];
 
-            var result = new System.Collections.Generic.List<ModHit>();
+            var result = new List<ModHit>();
             foreach (var o in data)
             {
                 var d = Json.D(o); if (d == null) continue;
@@ -205,7 +205,7 @@ namespace CaldeVan
             return result;
         }
 
-        private static System.Collections.Generic.List<ModFile> FilesCf(string modId, string mc)
+        private static List<ModFile> FilesCf(string modId, string mc)
         {
             // One page of up to 100 files; anything beyond is not listed.
             string path = "/mods/" + modId + "/files?pageSize=100";
@@ -214,7 +214,7 @@ namespace CaldeVan
             var root = Json.D(Json.Parse(CfGet(path)));
             var data = Json.A(root["data"]) ?? new object[0];
 
-            var result = new System.Collections.Generic.List<ModFile>();
+            var result = new List<ModFile>();
             foreach (var o in data)
             {
                 var d = Json.D(o); if (d == null) continue;
