@@ -33,7 +33,7 @@ namespace CaldeVan
         const string McProfileUrl = "https://api.minecraftservices.com/minecraft/profile";
 
         // XBL 请求客户端。
-        static readonly HttpClient XblClient = new HttpClient(new HttpClientHandler { })
+        static readonly HttpClient XblClient = new HttpClient
         {
             Timeout = TimeSpan.FromSeconds(60)
         };
@@ -169,9 +169,8 @@ namespace CaldeVan
                 string newRefresh = Json.S(d["refresh_token"]) ?? refreshToken;
                 // This blocks on async calls, so it must not run on a thread whose synchronization
                 // context the awaited code needs to resume on.
-                MsaAccount acc = XboxChainAsync(msToken, newRefresh)
+                return XboxChainAsync(msToken, newRefresh)
                     .GetAwaiter().GetResult();
-                return acc;
             }
             catch { return null; }
         }

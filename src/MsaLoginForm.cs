@@ -32,8 +32,8 @@ namespace CaldeVan
         private volatile bool _cancel;
         private volatile string _verifyUrl;
 
-        private readonly Label _lblStatus = new Label();
-        private readonly Label _lblCode = new Label();
+        private readonly Label _lblStatus;
+        private readonly Label _lblCode;
 
         public MsaLoginForm()
         {
