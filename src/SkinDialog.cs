@@ -113,7 +113,6 @@ namespace CaldeVan
             lv.Columns.Add(Strings.Get("SkinColState"), 60);
             return lv;
         }
-        private string MkLbl(string text) { return text; }
         private Button MkBtn(string text, EventHandler onClick)
         {
             var b = new Button { Text = text, FlatStyle = FlatStyle.Flat, BackColor = Color.FromArgb(42, 42, 50), ForeColor = ColText, AutoSize = true };
@@ -173,8 +172,7 @@ namespace CaldeVan
 
         private void FetchOfCape()
         {
-            string user = _acc.Name;
-            string url = "http://s.optifine.net/capes/" + Uri.EscapeDataString(user) + ".png";
+            string url = "http://s.optifine.net/capes/" + Uri.EscapeDataString(_acc.Name) + ".png";
             Task.Run(delegate
             {
                 Bitmap bmp;
@@ -216,7 +214,7 @@ namespace CaldeVan
             if (IsDisposed || Disposing) return;
             // The form can be disposed between queuing and running, so IsDisposed is checked again
             // on the UI thread.
-            try { BeginInvoke((Delegate)(MethodInvoker)delegate { if (!IsDisposed) a(); }); }
+            try { BeginInvoke((MethodInvoker)delegate { if (!IsDisposed) a(); }); }
             catch (ObjectDisposedException) { }
             catch (InvalidOperationException) { }
         }
@@ -294,7 +292,7 @@ namespace CaldeVan
                         // skin image was downloaded. Otherwise the raw value from the response
                         // reaches the label and the combo below.
                         _officialSlim = string.Equals(variant, "slim", StringComparison.OrdinalIgnoreCase);
-            variant = _officialSlim ? "slim" : "classic";
+                        variant = _officialSlim ? "slim" : "classic";
                         _viewer.SetSkin(_lastSkinImg, _officialSlim);
                     }
                     _skinLabel.Text = Strings.Get("SkinSkins") + (string.IsNullOrEmpty(variant) ? "" : " (" + variant + ")");
