@@ -159,7 +159,7 @@ namespace CaldeVan
             if (_loaderCombo.SelectedIndex <= 0) return null; // ModAny
             // Index 0 is handled above; the null entry only keeps the indices aligned with the
             // combo items.
-            return new[] { (string)null, "fabric", "forge", "quilt", "neoforge" }[_loaderCombo.SelectedIndex];
+            return new[] { null, "fabric", "forge", "quilt", "neoforge" }[_loaderCombo.SelectedIndex];
         }
 
         private async void DoSearch()
