@@ -22,7 +22,7 @@ namespace CaldeVan
         int[] _tex; int _texW, _texH;
         int[] _capeTex; int _capeW, _capeH;
         float _yaw = (float)(Math.PI * 1.25); // старт лицом в зал
-        float _pitch = -0.5235988f;           // чуть сверху
+        float _pitch = (float)(-Math.PI / 6); // чуть сверху
         float _zoom = 1f;
         bool _drag;
         Point _last;
@@ -87,10 +87,10 @@ namespace CaldeVan
             // Cape layout units: a 64-pixel-wide cape gives 1 pixel per unit. Wider images are
             // scaled by width/46, so a 92-pixel-wide image gives 2 pixels per unit.
             float px = Math.Abs(_capeW - 64) < 1 ? 1f : _capeW / 46f;
-            float cx = px, cz = px;
+            float u0 = px, v0 = px;
             float cW = 10 * px, cD = 16 * px;
             float invU = 1f / _capeW, invV = 1f / _capeH;
-            float z0 = -5f, z1 = 5f;
+            float x0 = -5f, x1 = 5f;
             // наклон назад на 6 градусов
             double ang = 6 * Math.PI / 180;
             float c = (float)Math.Cos(ang), s = (float)Math.Sin(ang);
@@ -101,12 +101,12 @@ namespace CaldeVan
             float[] TR = rot(16, 2), BR = rot(16, 3);
             // The cape's X runs from -5 to 5. It is 10 units wide and 16 long, with rot z = 2 and
             // 3 forming the inner and outer faces, one unit apart.
-            AddQuad(_capeMesh, new[] { z1, BL[0], BL[1], z0, BL[0], BL[1], z0, BR[0], BR[1], z1, BR[0], BR[1] }, cx, cz, cx + cW, cz + cD, 0.80f, invU, invV, false);
-            AddQuad(_capeMesh, new[] { z0, TL[0], TL[1], z1, TL[0], TL[1], z1, TR[0], TR[1], z0, TR[0], TR[1] }, cx, cz, cx + cW, cz + cD, 0.80f, invU, invV, false);
-            AddQuad(_capeMesh, new[] { z1, BL[0], BL[1], z0, BL[0], BL[1], z0, TL[0], TL[1], z1, TL[0], TL[1] }, cx, cz, cx + cW, cz + px, 1.00f, invU, invV, false);
-            AddQuad(_capeMesh, new[] { z1, TR[0], TR[1], z0, TR[0], TR[1], z0, BR[0], BR[1], z1, BR[0], BR[1] }, cx, cz + cD - px, cx + cW, cz + cD, 0.50f, invU, invV, false);
-            AddQuad(_capeMesh, new[] { z0, BL[0], BL[1], z0, TL[0], TL[1], z0, TR[0], TR[1], z0, BR[0], BR[1] }, cx, cz, cx + px, cz + cD, 0.60f, invU, invV, false);
-            AddQuad(_capeMesh, new[] { z1, BL[0], BL[1], z1, TL[0], TL[1], z1, TR[0], TR[1], z1, BR[0], BR[1] }, cx + cW - px, cz, cx + cW, cz + cD, 0.60f, invU, invV, false);
+            AddQuad(_capeMesh, new[] { x1, BL[0], BL[1], x0, BL[0], BL[1], x0, BR[0], BR[1], x1, BR[0], BR[1] }, u0, v0, u0 + cW, v0 + cD, 0.80f, invU, invV, false);
+            AddQuad(_capeMesh, new[] { x0, TL[0], TL[1], x1, TL[0], TL[1], x1, TR[0], TR[1], x0, TR[0], TR[1] }, u0, v0, u0 + cW, v0 + cD, 0.80f, invU, invV, false);
+            AddQuad(_capeMesh, new[] { x1, BL[0], BL[1], x0, BL[0], BL[1], x0, TL[0], TL[1], x1, TL[0], TL[1] }, u0, v0, u0 + cW, v0 + px, 1.00f, invU, invV, false);
+            AddQuad(_capeMesh, new[] { x1, TR[0], TR[1], x0, TR[0], TR[1], x0, BR[0], BR[1], x1, BR[0], BR[1] }, u0, v0 + cD - px, u0 + cW, v0 + cD, 0.50f, invU, invV, false);
+            AddQuad(_capeMesh, new[] { x0, BL[0], BL[1], x0, TL[0], TL[1], x0, TR[0], TR[1], x0, BR[0], BR[1] }, u0, v0, u0 + px, v0 + cD, 0.60f, invU, invV, false);
+            AddQuad(_capeMesh, new[] { x1, BL[0], BL[1], x1, TL[0], TL[1], x1, TR[0], TR[1], x1, BR[0], BR[1] }, u0 + cW - px, v0, u0 + cW, v0 + cD, 0.60f, invU, invV, false);
         }
 
         // Коробка со стандартной развёрткой скина от точки (u,v); uvW/uvH/uvD > 0 — размер развёртки
